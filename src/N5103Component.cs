@@ -18,6 +18,8 @@ using Agilent.BasebandStudio.N5103.TimingMeasurement;
 using Agilent.BasebandStudio.N5103.Hardware;
 using Agilent.BasebandStudio.N5103.Link;
 using Agilent.BasebandStudio.N5103.HardwareSystem;
+// Both System.Windows.Forms and CommonUtilities name a Message.
+using Message = Agilent.BasebandStudio.N5103.CommonUtilities.Message;
 
 #endregion
 

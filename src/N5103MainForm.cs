@@ -9,6 +9,8 @@ using System.Runtime.InteropServices;
 
 using Agilent.BasebandStudio.Framework;
 using Agilent.BasebandStudio.HwSystem;
+using Agilent.BasebandStudio.N5103.CommonUtilities;
+using Agilent.BasebandStudio.N5103.Hardware;
 
 namespace Agilent.BasebandStudio.N5103
 {

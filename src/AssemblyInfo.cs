@@ -1,0 +1,3 @@
+using System.Reflection;
+
+[assembly: AssemblyVersion(Agilent.BasebandStudio.N5103.AppVersion.Version)]
