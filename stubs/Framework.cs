@@ -15,7 +15,6 @@ using Agilent.BasebandStudio.Runtime;
 
 namespace Agilent.BasebandStudio.Licensing
 {
-    [AttributeUsage(AttributeTargets.All)]
     public class LicensedFeatureAttribute : Attribute
     {
         // The licence server stand-in refuses every feature, so nothing reads the two values.

@@ -180,6 +180,7 @@ namespace Agilent.BasebandStudio.N5103.Tests
             Assert.Equal("Playing", m_reTest.GetStatusMonitorModel().Values["Downlink"]);
             Assert.Equal("Idle", m_reTest.GetStatusMonitorModel().Values["Timing Measurement"]);
             m_component.Stop();
+            Assert.Equal("Idle", m_reTest.GetStatusMonitorModel().Values["Downlink"]);
             m_component.DisconnectLink();
             m_component.Reset();
             Assert.False(Button("Downlink Operating State").Pushed);
@@ -227,7 +228,7 @@ namespace Agilent.BasebandStudio.N5103.Tests
         [Fact]
         public void MessagesAreLoggedAndCMSendsOnlyWhileRunning()
         {
-            Assert.Contains("Send HDLC (disabled)|", Shown(View(0)));
+            Assert.Contains("Send HDLC (disabled)||Send Ethernet (disabled)|", Shown(View(0)));
             m_reTest.HdlcRate = 240;
             m_component.ConnectLink();
             m_component.Start();
@@ -235,7 +236,7 @@ namespace Agilent.BasebandStudio.N5103.Tests
             ((Button)View(0).Controls[7]).PerformClick();
             Assert.Equal("Sent 5 bytes on the HDLC channel.", LastMessage());
             m_component.Stop();
-            Assert.Contains("Send HDLC (disabled)|", Shown(View(0)));
+            Assert.Contains("Send HDLC (disabled)||Send Ethernet (disabled)|", Shown(View(0)));
             Assert.Equal(MessageType.Status, m_reTest.GetMessageMonitorModel().Messages[0].MessageType);
         }
 
