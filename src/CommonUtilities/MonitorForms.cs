@@ -20,14 +20,14 @@ namespace Agilent.BasebandStudio.N5103.CommonUtilities
         protected MonitorForm(string title, Model model, string[] columns)
         {
             Text = title;
-            Width = 520;
+            Width = 620;
             Height = 300;
             m_listView = new ListView();
             m_listView.Dock = DockStyle.Fill;
             m_listView.View = View.Details;
             foreach (string column in columns)
                 m_listView.Columns.Add(column, 110, HorizontalAlignment.Left);
-            m_listView.Columns[columns.Length - 1].Width = -2;
+            m_listView.Columns[columns.Length - 1].Width = 280;
             Controls.Add(m_listView);
             model.OnModelChanged += new ModelChangedHandler(OnModelChanged);
         }
