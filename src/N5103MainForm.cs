@@ -586,20 +586,30 @@ namespace Agilent.BasebandStudio.N5103
             }
             else if( e.Button == downlinkButton )
             {
-                bool opState = true;
-                if( !e.Button.Pushed )
+                try
                 {
-                    opState = false;
+                    bool opState = true;
+                    if( !e.Button.Pushed )
+                    {
+                        opState = false;
+                    }
+
+                    N5103Component component =
+                        this.GetModel().GetCurrentComponent() as N5103Component;
+                    component.DownlinkOpState = opState;
+
+                    // The button state is read back from the component after the set, so the toggle
+                    // shows the state that actually took effect.
+                    e.Button.Pushed = component.DownlinkOpState;
                 }
+                catch( Exception ex )
+                {
+                    System.Windows.Forms.MessageBox.Show( GUIContext.Owner, ex.Message,
+                        "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
-                N5103Component component =
-                    this.GetModel().GetCurrentComponent() as N5103Component;
-                component.DownlinkOpState = opState;
-
-                // The button state is read back from the component after the set, so the toggle
-                // shows the state that actually took effect. Unlike uplink and timing, a throw
-                // here is not caught and passes to the caller.
-                e.Button.Pushed = component.DownlinkOpState;
+                    e.Button.Pushed = (this.GetModel().GetCurrentComponent() 
+                        as N5103Component).DownlinkOpState;
+                }
             }
             else if( e.Button == uplinkButton )
             {
@@ -789,7 +799,7 @@ namespace Agilent.BasebandStudio.N5103
             }
 
 			// Remember the current state to restore it if the wizard is canceled
-			string selfTestDoneState  = "CPRI RE Test";
+			string selfTestDoneState  = this.GetModel().GetCurrentFunction();
             Base_HwSystem selfTestDoneHwSystem = this.GetModel().GetCurrentHwSystem();
 
             string newhwsystemName = "";
