@@ -126,10 +126,10 @@ namespace Agilent.BasebandStudio.N5103
             m_statusMonitorForm = new StatusMonitorForm(m_reTest.GetStatusMonitorModel());
             m_messageWindowForm = new MessageWindowForm(m_reTest.GetMessageMonitorModel());
 
-            ((Controller)m_reTest.GetDownlinkController()).ControllerModel.OnModelChanged += new ModelChangedHandler(OnDownlinkModelChanged);
-            ((Controller)m_reTest.GetUplinkController()).ControllerModel.OnModelChanged += new ModelChangedHandler(OnUplinkModelChanged);
-            ((Controller)m_reTest.GetTMController()).ControllerModel.OnModelChanged += new ModelChangedHandler(OnTMModelChanged);
-            ((Model)m_reTest.GetMessageMonitorModel()).OnModelChanged += new ModelChangedHandler(OnMessageModelChanged);
+            m_reTest.GetDownlinkController().ControllerModel.OnModelChanged += new ModelChangedHandler(OnDownlinkModelChanged);
+            m_reTest.GetUplinkController().ControllerModel.OnModelChanged += new ModelChangedHandler(OnUplinkModelChanged);
+            m_reTest.GetTMController().ControllerModel.OnModelChanged += new ModelChangedHandler(OnTMModelChanged);
+            m_reTest.GetMessageMonitorModel().OnModelChanged += new ModelChangedHandler(OnMessageModelChanged);
             // SFP and link-rate changes only refresh views that show link-dependent values. They
             // never change settings.
             m_reTest.GetLinkController().SfpSerdesStatusChanged += new SfpSerdesStatusChangedEventHandler(OnSfpSerdesStatusChanged);
