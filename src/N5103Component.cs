@@ -512,11 +512,7 @@ namespace Agilent.BasebandStudio.N5103
         {
             if (e is DownlinkEventArgs && (e as DownlinkEventArgs).ParamChanged == DownlinkParam.OperatingState)
             {
-                OpStateEventArgs oper = null;
-                if ((sender as DownlinkModel).OperatingState == true)
-                    oper = new OpStateEventArgs(Activity.Downlink, true);
-                else
-                    oper = new OpStateEventArgs(Activity.Downlink, false);
+                OpStateEventArgs oper = new OpStateEventArgs(Activity.Downlink, (sender as DownlinkModel).OperatingState);
                 if (OnOpStateChanged != null)
                     OnOpStateChanged(this, oper);
             }
@@ -526,11 +522,7 @@ namespace Agilent.BasebandStudio.N5103
         {
             if (e is UplinkEventArgs && (e as UplinkEventArgs).ParamChanged == UplinkParam.OperatingState)
             {
-                OpStateEventArgs oper = null;
-                if ((sender as UplinkModel).OperatingState == true)
-                    oper = new OpStateEventArgs(Activity.Uplink, true);
-                else
-                    oper = new OpStateEventArgs(Activity.Uplink, false);
+                OpStateEventArgs oper = new OpStateEventArgs(Activity.Uplink, (sender as UplinkModel).OperatingState);
                 if (OnOpStateChanged != null)
                     OnOpStateChanged(this, oper);
             }
@@ -540,11 +532,7 @@ namespace Agilent.BasebandStudio.N5103
         {
             if (e is TMEventArgs && (e as TMEventArgs).ParamChanged == TMParam.OperatingState)
             {
-                OpStateEventArgs oper = null;
-                if ((sender as TMModel).OperatingState == true)
-                    oper = new OpStateEventArgs(Activity.TimingMeasurement, true);
-                else
-                    oper = new OpStateEventArgs(Activity.TimingMeasurement, false);
+                OpStateEventArgs oper = new OpStateEventArgs(Activity.TimingMeasurement, (sender as TMModel).OperatingState);
                 if (OnOpStateChanged != null)
                     OnOpStateChanged(this, oper);
             }
