@@ -134,7 +134,7 @@ namespace Agilent.BasebandStudio.N5103
             // never change settings.
             m_reTest.GetLinkController().SfpSerdesStatusChanged += new SfpSerdesStatusChangedEventHandler(OnSfpSerdesStatusChanged);
             m_reTest.GetLinkController().OnLinkRateChanged += new LinkRateChangedHandler(OnLinkRateChanged);
-            m_reTest.GetLinkController().SfpSelectionChanged += new SfpSelectionChangedEventHandler(SfpSelectionChanged);
+            m_reTest.GetLinkController().SfpSelectionChanged += new SfpSelectionChangedEventHandler(OnSfpSelectionChanged);
             m_reTest.MeasurementsStoppedEvent += new MeasurementsStoppedEventHandler(OnMeasurementsStopped);
         }
 
@@ -571,7 +571,7 @@ namespace Agilent.BasebandStudio.N5103
             m_markersView.Refresh();
         }
 
-        private void SfpSelectionChanged(object sender, SfpSelectionChangedEventArgs e)
+        private void OnSfpSelectionChanged(object sender, SfpSelectionChangedEventArgs e)
         {
             m_tmView.Refresh();
             m_markersView.Refresh();
