@@ -799,8 +799,8 @@ namespace Agilent.BasebandStudio.N5103
             }
 
 			// Remember the current state to restore it if the wizard is canceled
-			string selfTestDoneState  = this.GetModel().GetCurrentFunction();
-            Base_HwSystem selfTestDoneHwSystem = this.GetModel().GetCurrentHwSystem();
+			string previousFunction  = this.GetModel().GetCurrentFunction();
+            Base_HwSystem previousHwSystem = this.GetModel().GetCurrentHwSystem();
 
             string newhwsystemName = "";
             Base_HwSystem newhwsystem = null;
@@ -817,9 +817,9 @@ namespace Agilent.BasebandStudio.N5103
 				out newhwsystemName, out newhwsystem ) != DialogResult.OK )
             {
                 // Canceled by user
-                // First, set the message strings back to before status
-                newhwsystemName = selfTestDoneState;
-                newhwsystem = selfTestDoneHwSystem;
+                // Restore the function and hardware system held before the wizard
+                newhwsystemName = previousFunction;
+                newhwsystem = previousHwSystem;
             } 
 
             Cursor.Current = Cursors.WaitCursor;
