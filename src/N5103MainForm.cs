@@ -588,15 +588,9 @@ namespace Agilent.BasebandStudio.N5103
             {
                 try
                 {
-                    bool opState = true;
-                    if( !e.Button.Pushed )
-                    {
-                        opState = false;
-                    }
-
                     N5103Component component =
                         this.GetModel().GetCurrentComponent() as N5103Component;
-                    component.DownlinkOpState = opState;
+                    component.DownlinkOpState = e.Button.Pushed;
 
                     // The button state is read back from the component after the set, so the toggle
                     // shows the state that actually took effect.
@@ -615,15 +609,9 @@ namespace Agilent.BasebandStudio.N5103
             {
                 try
                 {
-                    bool opState = true;
-                    if( !e.Button.Pushed )
-                    {
-                        opState = false;
-                    }
-
                     N5103Component component = 
                         this.GetModel().GetCurrentComponent() as N5103Component;
-                    component.UplinkOpState = opState;
+                    component.UplinkOpState = e.Button.Pushed;
                     
                     // The pushed state on entry is already the new toggled state, so it is the
                     // requested value; it is then overwritten with what the component reports.
@@ -644,15 +632,9 @@ namespace Agilent.BasebandStudio.N5103
             {
                 try
                 {
-                    bool opState = true;
-                    if( !e.Button.Pushed )
-                    {
-                        opState = false;
-                    }
-
                     N5103Component component = 
                         this.GetModel().GetCurrentComponent() as N5103Component;
-                    component.TimingMeasurementOpState = opState;
+                    component.TimingMeasurementOpState = e.Button.Pushed;
                     
                     e.Button.Pushed = component.TimingMeasurementOpState;
                 }
@@ -923,9 +905,7 @@ namespace Agilent.BasebandStudio.N5103
 		/// </summary>
 		protected override ISupportFramework[] CreateComponents() 
 		{
-			ISupportFramework[] components = new ISupportFramework[1];
-			components[0] = new N5103Component();
-			return components;
+			return new ISupportFramework[] { new N5103Component() };
 		}
 
 		public override String ApplicationVersion
